@@ -1,6 +1,6 @@
-// Stand-in for the game: its Piece component and the start of its prefabs, which builds the
-// vanilla crystal_wall_1x1 (a Piece and five children, child 4 holding the two glass renderers)
-// and then has Jotunn announce that the vanilla prefabs are available.
+// Stand-in for the game: its Piece component, and the start of its prefabs, which builds the
+// vanilla crystal_wall_1x1 (a Piece, five children, child 4 holding two glass renderers) and
+// has Jotunn announce that the vanilla prefabs are available.
 using System.Collections.Generic;
 using Jotunn.Managers;
 using UnityEngine;
