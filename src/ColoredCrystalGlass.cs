@@ -64,6 +64,7 @@ namespace ColoredCrystalGlass
                     // The tinted material takes its normal map from the vanilla wall's first
                     // renderer, so the glass keeps the crystal surface detail.
                     material.SetTexture("_BumpMap", glassPrefab.GetComponentInChildren<MeshRenderer>().material.GetTexture("_BumpMap"));
+                    glassMats[colorKey] = material;
                 }
                 glassRenderer.sharedMaterial = material;
                 crystalRenderer.sharedMaterial = material;

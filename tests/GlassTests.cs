@@ -89,6 +89,16 @@ public class GlassTests
     }
 
     [Fact]
+    public void EverySizeOfAColorSharesOneMaterialWithTheWallsBumpMap()
+    {
+        Load();
+        var materials = PieceManager.Instance.Pieces.Where(piece => piece.PiecePrefab.name.StartsWith("item_glass_red_"))
+            .Select(piece => piece.PiecePrefab.GetComponentInChildren<MeshRenderer>().sharedMaterial).Distinct();
+        var wall = GamePrefabs.Vanilla["crystal_wall_1x1"].GetComponentInChildren<MeshRenderer>().sharedMaterial;
+        Assert.Same(wall.GetTexture("_BumpMap"), Assert.Single(materials).GetTexture("_BumpMap"));
+    }
+
+    [Fact]
     public void IconNamesDropTheDecimalSeparatorWhateverTheCulture()
     {
         var culture = CultureInfo.CurrentCulture;
