@@ -6,6 +6,7 @@ using Jotunn.Utils;
 using UnityEngine;
 using BepInEx.Configuration;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ColoredCrystalGlass
 {
@@ -32,8 +33,8 @@ namespace ColoredCrystalGlass
         private void AddGlass(AssetBundle glassAssetBundle, string color, float scale, string item1, string item2 = null)
         {
             // The scale float goes into the prefab name, so every color and size pair gets a
-            // distinct name, e.g. "item_glass_red_0.5".
-            var glassPrefab = PrefabManager.Instance.CreateClonedPrefab("item_glass_" + color + "_" + scale, "crystal_wall_1x1");
+            // distinct name, e.g. "item_glass_red_0.5", the same under every culture.
+            var glassPrefab = PrefabManager.Instance.CreateClonedPrefab("item_glass_" + color + "_" + scale.ToString(CultureInfo.InvariantCulture), "crystal_wall_1x1");
 
             // Only width and height are scaled; the depth of the wall is left as in the vanilla
             // piece.

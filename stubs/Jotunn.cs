@@ -98,7 +98,7 @@ namespace Jotunn.Managers
 
         public GameObject CreateClonedPrefab(string name, string baseName)
         {
-            var prefab = UnityEngine.Object.Instantiate(GamePrefabs.Vanilla[baseName]);
+            var prefab = GamePrefabs.Vanilla[baseName].Copy();
             prefab.name = name;
             return prefab;
         }

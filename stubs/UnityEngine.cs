@@ -10,11 +10,6 @@ namespace UnityEngine
     public class Object
     {
         public string name;
-
-        public static GameObject Instantiate(GameObject original)
-        {
-            return original.Copy();
-        }
     }
 
     public class GameObject : Object

@@ -99,14 +99,14 @@ public class GlassTests
     }
 
     [Fact]
-    public void IconNamesDropTheDecimalSeparatorWhateverTheCulture()
+    public void PrefabNamesKeepThePointAndIconNamesDropItWhateverTheCulture()
     {
         var culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
             Load();
-            Assert.StartsWith("item_glass_yellow_0,25 | Crystal glass Yellow 0,25x0,25 | icon_glass_yellow_025 |", Line("item_glass_yellow_0,25"));
+            Assert.StartsWith("item_glass_yellow_0.25 | Crystal glass Yellow 0,25x0,25 | icon_glass_yellow_025 |", Line("item_glass_yellow_0.25"));
         }
         finally
         {
