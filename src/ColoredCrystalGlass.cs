@@ -83,12 +83,12 @@ namespace ColoredCrystalGlass
             glassPrefab.GetComponent<Piece>().m_name = name;
 
 
-            var iconSuffix = "icon_glass_" + color + "_" + scale;
+            var iconName = "icon_glass_" + color + "_" + scale;
             // Removes the decimal separator whatever the culture, so 0.25 gives
             // "icon_glass_red_025" and 2 gives "icon_glass_red_2"; asset names in the bundle must
             // follow this pattern.
-            iconSuffix = iconSuffix.Replace(",", "").Replace(".", "");
-            Sprite icon = glassAssetBundle.LoadAsset<Sprite>(iconSuffix);
+            iconName = iconName.Replace(",", "").Replace(".", "");
+            Sprite icon = glassAssetBundle.LoadAsset<Sprite>(iconName);
             glassPrefab.GetComponent<Piece>().m_icon = icon;
 
             // Crystal and colorant cost by size: scale 2 costs 4 each, 1 costs 2, and 0.5 or 0.25
