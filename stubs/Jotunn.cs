@@ -1,5 +1,5 @@
-// Stand-in for Jotunn, the modding library: its logger, piece configs and managers, the
-// translations read beside a plugin and the asset bundles embedded in it.
+// Stand-in for Jotunn, the modding library: its logger, piece configs, managers, translations
+// and embedded asset bundles.
 using System;
 using System.Collections.Generic;
 using System.IO;
