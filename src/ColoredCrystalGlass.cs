@@ -93,18 +93,18 @@ namespace ColoredCrystalGlass
 
             // Crystal and colorant cost by size: scale 2 costs 4 each, 1 costs 2, and 0.5 or 0.25
             // cost 1.
-            var amount1 = 4;
-            var amount2 = amount1;
+            var crystalAmount = 4;
+            var colorantAmount = crystalAmount;
             if (scale <= 0.5f)
             {
-                amount1 = 1;
-                amount2 = 1;
+                crystalAmount = 1;
+                colorantAmount = 1;
             }
 
             else if (scale <= 1f)
             {
-                amount1 = 2;
-                amount2 = 2;
+                crystalAmount = 2;
+                colorantAmount = 2;
             }
 
             if (item2 == null)
@@ -114,8 +114,8 @@ namespace ColoredCrystalGlass
                     PieceTable = "Hammer",
                     Requirements = new[]
                         {
-                            new RequirementConfig { Item = "Crystal", Recover = true, Amount = amount1 },
-                            new RequirementConfig { Item = item1, Recover = true, Amount = amount2 },
+                            new RequirementConfig { Item = "Crystal", Recover = true, Amount = crystalAmount },
+                            new RequirementConfig { Item = item1, Recover = true, Amount = colorantAmount },
                         },
                     CraftingStation = "piece_workbench",
                     Category = Localization.TryTranslate("$category_glass"),
@@ -125,10 +125,10 @@ namespace ColoredCrystalGlass
             {
                 // With two coloring ingredients, each costs 2 at scale 2 and 1 at smaller scales,
                 // while the crystal amount stays as set above.
-                amount2 = 2;
+                colorantAmount = 2;
                 if (scale <= 1f)
                 {
-                    amount2 = 1;
+                    colorantAmount = 1;
                 }
 
                 PieceManager.Instance.AddPiece(new CustomPiece(glassPrefab, true, new PieceConfig
@@ -136,9 +136,9 @@ namespace ColoredCrystalGlass
                     PieceTable = "Hammer",
                     Requirements = new[]
                         {
-                            new RequirementConfig { Item = "Crystal", Recover = true, Amount = amount1 },
-                            new RequirementConfig { Item = item1, Recover = true, Amount = amount2 },
-                            new RequirementConfig { Item = item2, Recover = true, Amount = amount2 },
+                            new RequirementConfig { Item = "Crystal", Recover = true, Amount = crystalAmount },
+                            new RequirementConfig { Item = item1, Recover = true, Amount = colorantAmount },
+                            new RequirementConfig { Item = item2, Recover = true, Amount = colorantAmount },
                         },
                     CraftingStation = "piece_workbench",
                     Category = Localization.TryTranslate("$category_glass"),
